@@ -1,0 +1,91 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using J2534TBAuth_CLIENT.J2534Auth;
+using System.Drawing.Imaging;
+
+namespace J2534TBAuth_CLIENT
+{
+    public class reCAPTCHActl : Control
+    {
+        public reCAPTCHActl()
+        {
+            this.Size = new Size(300, 57);
+            BackColor = Color.White;
+        }
+
+        public bool GenerateAndDisplay()
+        {
+            if(client == null) client = new J2534TBAuthSvcClient();
+
+            byte[] CAPTCHABytes = null;
+            try
+            {
+                CAPTCHABytes = client.GetreCAPCHA(ref challengeKey);
+            }
+            catch (Exception)
+            {
+                this.Invalidate();
+                client = null;
+                return false;
+            }
+
+            if (mStream != null)
+            {
+                mStream.Close();
+                mStream.Dispose();
+                mStream = null;
+            }
+
+            mStream = new MemoryStream(CAPTCHABytes);
+            captchaImage = Image.FromStream(mStream);
+
+            this.Invalidate();
+            client.Close();
+            client = null;
+            return true;
+        }
+
+        public bool Verify(String input)
+        {
+            if(client == null)client = new J2534TBAuthSvcClient();
+
+            if (challengeKey == String.Empty)
+            {
+                client.Close();
+                client = null;
+                return false;
+            }
+
+            bool ret = client.ValidatereCAPTCHA(input, challengeKey);
+            client.Close();
+            client = null;
+            return ret;
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            if (captchaImage != null)
+            {
+                captchaImage = captchaImage.GetThumbnailImage(this.Width, this.Height, null,IntPtr.Zero);
+                e.Graphics.DrawImage(this.captchaImage, 0, 0);
+            }
+            Rectangle borderRectangle = new Rectangle(base.ClientRectangle.Location, new Size(base.Width - 1, base.Height - 1));
+            e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.DarkGray), 1.0f), borderRectangle);
+            base.OnPaint(e);
+            if (mStream != null)
+            {
+                mStream.Close();
+                mStream.Dispose();
+                mStream = null;
+            }
+        }
+
+        public String challengeKey = String.Empty;
+
+        private J2534TBAuthSvcClient client = null;
+        private Image captchaImage = null;
+        private MemoryStream mStream = null;
+    }
+}
