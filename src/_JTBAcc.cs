@@ -140,14 +140,13 @@ namespace J2534TBAuth_CLIENT
             AsyncBGW_Login = new BackgroundWorker();
             AsyncBGW_Login.DoWork += new DoWorkEventHandler(AsyncBGW_Login_DoWork);
             AsyncBGW_Login.WorkerSupportsCancellation = true;
-            AsyncBGW_Login.RunWorkerAsync(new String[] { _Username, _Password });//called async
-
             AsyncBGW_Login.RunWorkerCompleted += new RunWorkerCompletedEventHandler(AsyncBGW_Login_RunWorkerCompleted);
+            AsyncBGW_Login.RunWorkerAsync(new String[] { _Username, _Password });//called async
         }
 
         private void AsyncBGW_Login_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (((BackgroundWorker)sender).CancellationPending)
+            if (e.Cancelled)
                 return;
 
             if (e.Result == null) //Server timeout did not respond - Moved to server side
@@ -165,6 +164,7 @@ namespace J2534TBAuth_CLIENT
             string _LoginResult;
             Boolean _LoginResultBool = Login(((String[])e.Argument)[0], ((String[])e.Argument)[1], out _LoginResult);
             e.Result = new Object[] { _LoginResultBool, _LoginResult};
+            e.Cancel = ((BackgroundWorker)sender).CancellationPending;
         }
         #endregion
 
@@ -173,9 +173,8 @@ namespace J2534TBAuth_CLIENT
             AsyncUsernameAvailCheck = new BackgroundWorker();
             AsyncUsernameAvailCheck.DoWork += new DoWorkEventHandler(AsyncUsernameAvailCheck_DoWork);
             AsyncUsernameAvailCheck.WorkerSupportsCancellation = true;
-            AsyncUsernameAvailCheck.RunWorkerAsync(new String[] { _Username });
-
             AsyncUsernameAvailCheck.RunWorkerCompleted += new RunWorkerCompletedEventHandler(AsyncUsernameAvailCheck_RunWorkerCompleted);
+            AsyncUsernameAvailCheck.RunWorkerAsync(new String[] { _Username });
         }
 
         private void AsyncUsernameAvailCheck_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
