@@ -16,7 +16,7 @@ namespace J2534TBAuth_CLIENT
         {
             if (cert != null)
                 return;
-            String path = Path.Combine(Path.GetDirectoryName(typeof(ServiceInit).Assembly.Location), CertFileName);
+            String path = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ServiceInit).Assembly.CodeBase).LocalPath), CertFileName);
             cert = new X509Certificate2(path, String.Empty, X509KeyStorageFlags.Exportable);
         }
     }
