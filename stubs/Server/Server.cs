@@ -23,8 +23,8 @@ namespace StandIn
     {
         // Issued captcha codes by challenge key; users' passwords by username; registered devices.
         public static readonly ConcurrentDictionary<string, string> Captchas = new ConcurrentDictionary<string, string>();
-        public static readonly ConcurrentDictionary<string, string> Users = new ConcurrentDictionary<string, string>();
-        public static readonly ConcurrentDictionary<string, string> Devices = new ConcurrentDictionary<string, string>();
+        private static readonly ConcurrentDictionary<string, string> Users = new ConcurrentDictionary<string, string>();
+        private static readonly ConcurrentDictionary<string, string> Devices = new ConcurrentDictionary<string, string>();
         private static readonly Random random = new Random();
 
         public byte[] GetreCAPCHA(ref string ChallengeKey)
