@@ -27,6 +27,7 @@ namespace J2534TBAuth_CLIENT
             catch (Exception)
             {
                 this.Invalidate();
+                client.Abort();
                 client = null;
                 return false;
             }
@@ -39,6 +40,8 @@ namespace J2534TBAuth_CLIENT
             }
 
             mStream = new MemoryStream(CAPTCHABytes);
+            if (captchaImage != null)
+                captchaImage.Dispose();
             captchaImage = Image.FromStream(mStream);
 
             this.Invalidate();
@@ -58,7 +61,17 @@ namespace J2534TBAuth_CLIENT
                 return false;
             }
 
-            bool ret = client.ValidatereCAPTCHA(input, challengeKey);
+            bool ret;
+            try
+            {
+                ret = client.ValidatereCAPTCHA(input, challengeKey);
+            }
+            catch (Exception)
+            {
+                client.Abort();
+                client = null;
+                throw;
+            }
             client.Close();
             client = null;
             return ret;
@@ -68,11 +81,15 @@ namespace J2534TBAuth_CLIENT
         {
             if (captchaImage != null)
             {
+                Image previousImage = captchaImage;
                 captchaImage = captchaImage.GetThumbnailImage(this.Width, this.Height, null,IntPtr.Zero);
+                previousImage.Dispose();
                 e.Graphics.DrawImage(this.captchaImage, 0, 0);
             }
             Rectangle borderRectangle = new Rectangle(base.ClientRectangle.Location, new Size(base.Width - 1, base.Height - 1));
-            e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.DarkGray), 1.0f), borderRectangle);
+            using (SolidBrush borderBrush = new SolidBrush(Color.DarkGray))
+            using (Pen borderPen = new Pen(borderBrush, 1.0f))
+                e.Graphics.DrawRectangle(borderPen, borderRectangle);
             base.OnPaint(e);
             if (mStream != null)
             {
