@@ -299,7 +299,7 @@ namespace J2534TBAuth_CLIENT
             catch (Exception ex)
             {
                 if (DebugSwitch)
-                    MessageBox.Show(ex.Message + "\r\n" + ex.InnerException.Message, "Exception Hit", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(ex.Message + "\r\n" + ((ex.InnerException != null) ? ex.InnerException.Message : String.Empty), "Exception Hit", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 throw ex;
             }
             finally
@@ -345,14 +345,14 @@ namespace J2534TBAuth_CLIENT
             }
             catch (System.TimeoutException ex)
             {
-                if (DebugSwitch) MessageBox.Show(ex.Message + "\r\n" + ex.InnerException.Message, "Exception Hit", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                if (DebugSwitch) MessageBox.Show(ex.Message + "\r\n" + ((ex.InnerException != null) ? ex.InnerException.Message : String.Empty), "Exception Hit", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Result = "TIMEOUT EXCEPTION";
                 return false;
             }
             catch (Exception ex)
             {
                 if (DebugSwitch)
-                    MessageBox.Show(ex.Message + "\r\n" + ex.InnerException.Message, "Exception Hit", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(ex.Message + "\r\n" + ((ex.InnerException != null) ? ex.InnerException.Message : String.Empty), "Exception Hit", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Result = "EXCEPTION";
                 return false;
             }
@@ -377,13 +377,13 @@ namespace J2534TBAuth_CLIENT
             }
             catch (System.TimeoutException ex)
             {
-                if (DebugSwitch) MessageBox.Show(ex.Message + "\r\n" + ex.InnerException.Message, "Exception Hit", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                if (DebugSwitch) MessageBox.Show(ex.Message + "\r\n" + ((ex.InnerException != null) ? ex.InnerException.Message : String.Empty), "Exception Hit", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 _ErrCode = "TIMEOUT EXCEPTION";
                 return false;
             }
             catch (Exception ex)
             {
-                if (DebugSwitch) MessageBox.Show(ex.Message + "\r\n" + ex.InnerException.Message, "Exception Hit", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                if (DebugSwitch) MessageBox.Show(ex.Message + "\r\n" + ((ex.InnerException != null) ? ex.InnerException.Message : String.Empty), "Exception Hit", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 _ErrCode = "EXCEPTION";
                 return false;
             }
