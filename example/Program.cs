@@ -12,6 +12,8 @@ public static class Program
     public static int Main(string[] args)
     {
         SystemInformationMgr.Instance.ReportingServer = "http://localhost:8734/ToolboxService";
+        // Under Mono, a blocking service call on a thread with the WinForms context sometimes waits out its timeout.
+        System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
         LoginAuth auth = new LoginAuth();
         ReturnResultEventArgs reply = null;
         ManualResetEvent replied = new ManualResetEvent(false);

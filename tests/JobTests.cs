@@ -128,6 +128,8 @@ public class JobTests
     [Fact]
     public void CaptchaControlShowsCodeAndVerifiesInput()
     {
+        // Under Mono, a blocking service call on a thread with the WinForms context sometimes waits out its timeout.
+        System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
         reCAPTCHActl captcha = new reCAPTCHActl();
         Assert.True(captcha.GenerateAndDisplay());
         using (Bitmap shown = new Bitmap(captcha.Width, captcha.Height))
