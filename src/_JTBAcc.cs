@@ -67,7 +67,7 @@ namespace J2534TBAuth_CLIENT
                 Permissions = -1;
                 return false;
             }
-            catch (Exception t)
+            catch (Exception ex)
             {
                 String path = Path.Combine(Path.GetTempPath(), @"ToolboxException");
 
@@ -78,7 +78,7 @@ namespace J2534TBAuth_CLIENT
 
                 using (StreamWriter fileWriter = new StreamWriter(File.Open(Path.Combine(path, DateTime.Now.Ticks.ToString()) + ".err", FileMode.CreateNew)))
                 {
-                    String ExceptionText = t.Message + "\r\n" + t.Source + "\r\n" + ((t.InnerException != null) ? t.InnerException.Message + "\r\n" + ((t.InnerException.InnerException != null) ? t.InnerException.InnerException.Message : String.Empty) : String.Empty);
+                    String ExceptionText = ex.Message + "\r\n" + ex.Source + "\r\n" + ((ex.InnerException != null) ? ex.InnerException.Message + "\r\n" + ((ex.InnerException.InnerException != null) ? ex.InnerException.InnerException.Message : String.Empty) : String.Empty);
                     fileWriter.Write(ExceptionText);
                     fileWriter.Close();
                 }
@@ -155,8 +155,8 @@ namespace J2534TBAuth_CLIENT
                 return;
             }
 
-            Object[] _____tmp = (object[])e.Result;
-            OnLoginAction(new ReturnResultEventArgs((Boolean)_____tmp[0], (String)_____tmp[1]));
+            Object[] _LoginResult = (object[])e.Result;
+            OnLoginAction(new ReturnResultEventArgs((Boolean)_LoginResult[0], (String)_LoginResult[1]));
         }
 
         private void AsyncBGW_Login_DoWork(object sender, DoWorkEventArgs e)
@@ -188,8 +188,8 @@ namespace J2534TBAuth_CLIENT
                 return;
             }
 
-            AsyncUsernameCheckResult tmp = (AsyncUsernameCheckResult)e.Result;
-            OnUsernameAvailableAction(new ReturnResultEventArgs(tmp.Result, tmp.ResultTxt));
+            AsyncUsernameCheckResult _CheckResult = (AsyncUsernameCheckResult)e.Result;
+            OnUsernameAvailableAction(new ReturnResultEventArgs(_CheckResult.Result, _CheckResult.ResultTxt));
         }
 
         private void AsyncUsernameAvailCheck_DoWork(object sender, DoWorkEventArgs e)
@@ -197,15 +197,15 @@ namespace J2534TBAuth_CLIENT
             String _Username = ((String[])e.Argument)[0];
             String _ResultString = String.Empty;
 
-            AsyncUsernameCheckResult OrstOFAsync = new AsyncUsernameCheckResult();
-            OrstOFAsync.Result = true;
-            OrstOFAsync.ResultTxt = CommonStrings.S_OK;
+            AsyncUsernameCheckResult _CheckResult = new AsyncUsernameCheckResult();
+            _CheckResult.Result = true;
+            _CheckResult.ResultTxt = CommonStrings.S_OK;
 
-            e.Result = OrstOFAsync;
+            e.Result = _CheckResult;
             if (_Username.Length < 4)
             {
-                OrstOFAsync.ResultTxt = CommonStrings.E_USERNAME_TOO_SMALL;
-                OrstOFAsync.Result = false;
+                _CheckResult.ResultTxt = CommonStrings.E_USERNAME_TOO_SMALL;
+                _CheckResult.Result = false;
                 return;
             }
 
@@ -226,13 +226,13 @@ namespace J2534TBAuth_CLIENT
                 case "S_OK":
                     if (!_Availability)
                     {
-                        OrstOFAsync.ResultTxt = CommonStrings.E_USERNAME_TAKEN;
-                        OrstOFAsync.Result = false;
+                        _CheckResult.ResultTxt = CommonStrings.E_USERNAME_TAKEN;
+                        _CheckResult.Result = false;
                     }
                     break;
                 default:
-                    OrstOFAsync.ResultTxt = _ResultString;
-                    OrstOFAsync.Result = false;
+                    _CheckResult.ResultTxt = _ResultString;
+                    _CheckResult.Result = false;
                     break;
             }
         }
