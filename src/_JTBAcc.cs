@@ -117,13 +117,13 @@ namespace J2534TBAuth_CLIENT
         #endregion
 
         #region Login Overloads
-        public Boolean Login(String _Username, String _Password, String _Input, String __ChallengeKey)
+        public Boolean Login(String _Username, String _Password, String _Input, String _ChallengeKey)
         {
             try
             {
                 if(client == null)
                     client = new J2534TBAuthSvcClient();
-                return client.phpBBLogin(_Username, _Password, _Input, __ChallengeKey);
+                return client.phpBBLogin(_Username, _Password, _Input, _ChallengeKey);
             }
             finally
             {
@@ -335,13 +335,13 @@ namespace J2534TBAuth_CLIENT
                 client = null;
             }
         }
-        public Boolean SubmitRegistration(out String Result, RegistrationInfo RInfO, String Input, String Challenge)
+        public Boolean SubmitRegistration(out String Result, RegistrationInfo RInfo, String Input, String Challenge)
         {
             try
             {
                 if(client == null)
                     client = new J2534TBAuthSvcClient();
-                return client.SubmitRegistration(out Result, RInfO, Input, Challenge);
+                return client.SubmitRegistration(out Result, RInfo, Input, Challenge);
             }
             catch (System.TimeoutException ex)
             {
