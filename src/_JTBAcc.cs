@@ -223,7 +223,7 @@ namespace J2534TBAuth_CLIENT
             }
             switch (_ResultString)
             {
-                case "S_OK":
+                case CommonStrings.S_OK:
                     if (!_Availability)
                     {
                         _CheckResult.ResultTxt = CommonStrings.E_USERNAME_TAKEN;
@@ -257,7 +257,7 @@ namespace J2534TBAuth_CLIENT
             {
                 if(client == null)
                     client = new J2534TBAuthSvcClient();
-                return client.ToolboxLogin(out Result, _Username, _Password); ;
+                return client.ToolboxLogin(out Result, _Username, _Password);
             }
             catch (Exception ex)
             {
