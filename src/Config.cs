@@ -22,15 +22,11 @@ namespace J2534TBAuth_CLIENT
         public MyClientCredentials(MyClientCredentials other)
             : base(other)
         {
-            MyClientCredentials cc = other as MyClientCredentials;
-            if (cc != null)
-            {
-                this.ServiceCertificate.DefaultCertificate = cc.ServiceCertificate.DefaultCertificate;
-                this.ClientCertificate.Certificate = cc.ClientCertificate.Certificate;
+            this.ServiceCertificate.DefaultCertificate = other.ServiceCertificate.DefaultCertificate;
+            this.ClientCertificate.Certificate = other.ClientCertificate.Certificate;
 
-                this.ServiceCertificate.Authentication.CertificateValidationMode = X509CertificateValidationMode.None;
-                this.ServiceCertificate.Authentication.RevocationMode = X509RevocationMode.NoCheck;
-            }
+            this.ServiceCertificate.Authentication.CertificateValidationMode = X509CertificateValidationMode.None;
+            this.ServiceCertificate.Authentication.RevocationMode = X509RevocationMode.NoCheck;
         }
 
         protected override ClientCredentials CloneCore()
