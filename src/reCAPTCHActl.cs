@@ -87,8 +87,7 @@ namespace J2534TBAuth_CLIENT
                 e.Graphics.DrawImage(this.captchaImage, 0, 0);
             }
             Rectangle borderRectangle = new Rectangle(base.ClientRectangle.Location, new Size(base.Width - 1, base.Height - 1));
-            using (SolidBrush borderBrush = new SolidBrush(Color.DarkGray))
-            using (Pen borderPen = new Pen(borderBrush, 1.0f))
+            using (Pen borderPen = new Pen(Color.DarkGray, 1.0f))
                 e.Graphics.DrawRectangle(borderPen, borderRectangle);
             base.OnPaint(e);
             if (mStream != null)
